@@ -52,7 +52,7 @@ namespace DPTerminal
                 TMProotFrame = new Frame();
 
                 // Subscribed before the frame goes into the window, so a failure on the very first
-                // navigation to MainPage already reaches OnNavigationFailed.
+                // navigation to LoginPage already reaches OnNavigationFailed.
                 TMProotFrame.NavigationFailed += OnNavigationFailed;
 
                 // Umístění rámce do aktuálního okna
@@ -64,12 +64,12 @@ namespace DPTerminal
             if (e.PrelaunchActivated == false)
             {
                 // A frame that already shows a page keeps it on a repeated launch instead of
-                // navigating to MainPage again.
+                // navigating to LoginPage again.
                 if (TMProotFrame.Content == null)
                 {
                     // Pokud není zásobník navigace obnoven, přejděte na první stránku a
                     // nakonfigurujte ji tak, že předáte požadované informace do parametru
-                    TMProotFrame.Navigate(typeof(DPTerminal.MainPage), e.Arguments);                  
+                    TMProotFrame.Navigate(typeof(DPTerminal.LoginPage), e.Arguments);                  
                 }
                 // Zajištění, že je aktuální okno aktivní
                 Window.Current.Activate();

@@ -26,7 +26,7 @@ namespace DPTerminal
     {
         private LoginState LoginState { set; get; }
         private Employee Employee { set; get; } //The employee whose card was inserted
-        private Terminal Terminal { set; get; } //Information about the terminal, where this app is running
+        internal static Terminal Terminal { set; get; } //Information about the terminal, where this app is running
 
         private SmartCardReader SCReader { set; get; } //the reader to use the card
         private SmartCard InsertedCard { set; get; } //Card that was inserted at the time
@@ -62,8 +62,6 @@ namespace DPTerminal
                     return;                    
                 }
 
-                Terminal.Mode = Terminal.TerminalMode.Fingerprint;
-                
                 switch (Terminal.Mode) //Basic setup according to terminalmode
                 {
                     case Terminal.TerminalMode.Default:

@@ -31,9 +31,9 @@ namespace DPTerminal
             // staying blank for the first second.
             _clockTimer_Tick(null);
             _clockTimer = ThreadPoolTimer.CreatePeriodicTimer(_clockTimer_Tick, TimeSpan.FromMilliseconds(1000));
-            // Every record written from this page carries terminal 2, and arrivals carry
-            // attendance type 1.
-            this.TerminalId = 2;
+            // Every record written from this page carries the terminal that LoginPage found by
+            // this machine's address, and arrivals carry attendance type 1.
+            this.TerminalId = LoginPage.Terminal.TerminalId;
             AttendanceTypeId = 1;
             ApplicationState = AppState.EMPLOYEE_AUTHENTICATED;
             ButtonRow1.Visibility = Windows.UI.Xaml.Visibility.Visible;
@@ -102,6 +102,7 @@ namespace DPTerminal
             cmd.CommandType = CommandType.Text;
             int rowsAffected = cmd.ExecuteNonQuery();
             connection.Close();
+            this.ActiveAttendance = DPTerminal.AttendanceSystemBase.Attendance.GetAttendancesForEmployee(EmployeeId)[0];
             // After an arrival the state moves straight to BREAK_DEPARTURE, which enables break
             // start and departure.
             ApplicationState = AppState.BREAK_DEPARTURE;
@@ -283,7 +284,7 @@ namespace DPTerminal
                     newAttendanceAbsence.AttendanceEnd = new DateTime(newAttendanceAbsence.AttendanceEnd.Value.Year, newAttendanceAbsence.AttendanceEnd.Value.Month, newAttendanceAbsence.AttendanceEnd.Value.Day, 0, 0, 0);
 
                     newAttendanceAbsence.Employee = ActiveEmployee;
-                    // The terminal is resolved from TerminalId, which the constructor sets to 2.
+                    // The terminal is resolved from TerminalId, which the constructor takes from LoginPage.
                     newAttendanceAbsence.Terminal = Terminal.GetTerminalById(this.TerminalId);
                     newAttendanceAbsence.Note = "Zadáno " + DateTime.Now.ToLongDateString() + " " + DateTime.Now.ToLongTimeString();
 
