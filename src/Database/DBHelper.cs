@@ -1,16 +1,21 @@
 using System;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
+using System.IO;
 
 namespace DPTerminal.Database
 {
     internal class DBHelper
     {
+        /// <summary>
+        /// Připojovací řetězec k SQL Serveru ze souboru nastavení Database/ConnectionString.txt,
+        /// který se dodává s aplikací
+        /// </summary>
         public static string ConnectionString
         {
             get
             {
-                return "Data Source=terminal-db.example\\SQLEXPRESS;Integrated Security=False;User ID=AttendanceSystemTerminal;Password=<password>;Connect Timeout=30;Encrypt=True;TrustServerCertificate=False;ApplicationIntent=ReadWrite;MultiSubnetFailover=False";
+                return File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Database", "ConnectionString.txt")).Trim();
             }
         }
 
