@@ -361,21 +361,11 @@ namespace DPTerminal
                             check_pin &= await RequestPin(InsertedCard); //PIN ENTRY
                         if (check_pin)
                             LogInToMainPage(employee); 
-
-
-                        check_pin = await LoginPage.RequestPin(InsertedCard); //PIN ENTRY
-                        if (check_pin)
-                            if (Terminal.Mode == Terminal.TerminalMode.SmartCard)
-                                Frame.Navigate(typeof(MainPage), employee);
-                            else if (Terminal.Mode == Terminal.TerminalMode.Combination)
-                            {
-
-                            }
                     }
                 }
                 else if(employee != null)
                 {
-                    Frame.Navigate(typeof(MainPage), employee);
+                    LogInToMainPage(employee);
 
                     await ConfigureSmartCard(InsertedCard, employee);
                 }
@@ -486,9 +476,12 @@ namespace DPTerminal
                 LogInToMainPage(employeeList[ZaměstnanciListView.SelectedIndex]);
         }
 
+        /// <summary>
+        /// Navigates on the UI thread, since the CardAdded event comes on a background thread.
+        /// </summary>
         private void LogInToMainPage(Employee emp)
         {
-            Frame.Navigate(typeof(MainPage), emp);
+            var ignored = Dispatcher.RunAsync(CoreDispatcherPriority.Normal, () => Frame.Navigate(typeof(MainPage), emp));
         }
         
         private void VirtualCardButton_Click(object sender, RoutedEventArgs e)
