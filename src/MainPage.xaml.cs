@@ -279,8 +279,8 @@ namespace DPTerminal
                     // example 3. 5. 14:35 becomes 3. 5. 00:00.
                     newAttendanceAbsence.AttendanceStart = new DateTime(newAttendanceAbsence.AttendanceStart.Year, newAttendanceAbsence.AttendanceStart.Month, newAttendanceAbsence.AttendanceStart.Day, 0, 0, 0);
 
-                    // A null end makes .Value throw. Control then goes to the catch below and
-                    // nothing is inserted.
+                    // A null end makes .Value throw. Control then goes to the catch below, which
+                    // shows the error, and nothing is inserted.
                     newAttendanceAbsence.AttendanceEnd = new DateTime(newAttendanceAbsence.AttendanceEnd.Value.Year, newAttendanceAbsence.AttendanceEnd.Value.Month, newAttendanceAbsence.AttendanceEnd.Value.Day, 0, 0, 0);
 
                     newAttendanceAbsence.Employee = ActiveEmployee;
@@ -308,7 +308,7 @@ namespace DPTerminal
             }
             catch (Exception ex)
             {
-                string stackTrace = ex.StackTrace;
+                DisplayDialog("Nepřítomnost nebyla uložena", ex.Message);
             }
         }
 
