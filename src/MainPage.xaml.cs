@@ -73,6 +73,15 @@ namespace DPTerminal
             UpdateUI();
         }
 
+        /// <summary>
+        /// Each login makes a new page, so the clock of the page that is left is stopped.
+        /// </summary>
+        protected override void OnNavigatedFrom(Windows.UI.Xaml.Navigation.NavigationEventArgs e)
+        {
+            _clockTimer.Cancel();
+            base.OnNavigatedFrom(e);
+        }
+
         private void _clockTimer_Tick(ThreadPoolTimer timer)
         {
             DateTime now = DateTime.Now;
@@ -202,13 +211,12 @@ namespace DPTerminal
 
         private void ButtonBreakDeparture_Click(object sender, RoutedEventArgs e)
         {
-            SqlConnection connection = new SqlConnection(DBHelper.ConnectionString);
-            connection.Open();
-
             if (ActiveAttendance == null) return;
-            ActiveAttendance.BreakEnd = DateTime.Now;
+            ActiveAttendance.BreakStart = DateTime.Now;
 
             string command = "UPDATE Attendance SET BreakStart = @param1 WHERE AttendanceId = @param2";
+            SqlConnection connection = new SqlConnection(DBHelper.ConnectionString);
+            connection.Open();
             SqlCommand cmd = new SqlCommand(command, connection);
             cmd.Parameters.Add("@param1", SqlDbType.DateTime).Value = DateTime.Now;
             cmd.Parameters.Add("@param2", SqlDbType.Int).Value = ActiveAttendance.AttendanceId;
@@ -240,7 +248,7 @@ namespace DPTerminal
         private void ButtonDeparture_Click(object sender, RoutedEventArgs e)
         {
             if (ActiveAttendance == null) return;
-            ActiveAttendance.BreakEnd = DateTime.Now;
+            ActiveAttendance.AttendanceEnd = DateTime.Now;
 
             string command = "UPDATE Attendance SET AttendanceEnd = @param1 WHERE AttendanceId = @param2";
             SqlConnection connection = new SqlConnection(DBHelper.ConnectionString);
