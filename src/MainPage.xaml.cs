@@ -188,10 +188,12 @@ namespace DPTerminal
             {
                 TimeSpan dif = DateTime.Now.Subtract(posledni.AttendanceStart);
                 // Example: arrival at 06:00 checked at 18:30 gives 12.5 h, so the edit dialog
-                // opens. It is not awaited, and the state is still BREAK_DEPARTURE.
+                // opens. It is not awaited, so the state is BREAK_DEPARTURE until the departure is saved.
                 if (dif.TotalHours > 12) //If arrived more than 12 hours, show dialog
                 {
                     EditAttendanceDialog dialog = new EditAttendanceDialog(this.ActiveAttendance);
+                    // A saved departure closes the record, so the next step is a new arrival.
+                    dialog.PrimaryButtonClick += (s, a) => { ApplicationState = AppState.ARRIVAL; UpdateUI(); };
                     // Fire-and-forget, so the state is returned without waiting for the dialog to
                     // close.
                     _ = dialog.ShowAsync();
