@@ -37,6 +37,7 @@ namespace DPTerminal
 
         private List<Employee> employeeList;
         private List<SmartCard> virtualCardList;
+        private ThreadPoolTimer clockTimer;
 
         public LoginPage()
         {
@@ -44,7 +45,7 @@ namespace DPTerminal
             IkonaFontIcon.Visibility = Visibility.Collapsed;
         }
         
-        public void Initialization()
+        public async void Initialization()
         {
             try
             {
@@ -66,13 +67,13 @@ namespace DPTerminal
                 {
                     case Terminal.TerminalMode.Default:
                     case Terminal.TerminalMode.SmartCard:
-                        InitSmartCardsAsync();
+                        await InitSmartCardsAsync();
                         break;
                     case Terminal.TerminalMode.Fingerprint:
-                        InitFingerprintsAsync();
+                        await InitFingerprintsAsync();
                         break;
                     case Terminal.TerminalMode.Combination:
-                        InitCombinationAsync();
+                        await InitCombinationAsync();
                         break;
                         
                 }
@@ -111,8 +112,11 @@ namespace DPTerminal
 
             await InitFingerprintReaderAsync();
 
-            LoginState = LoginState.AWAIT_CARD;
-            textBlockStatus.Text = "Identifikujte se pomocí karty a poté naskenujte otisk prstu";
+            if (LoginState != LoginState.CARD_ERROR)
+            {
+                LoginState = LoginState.AWAIT_CARD;
+                textBlockStatus.Text = "Identifikujte se pomocí karty a poté naskenujte otisk prstu";
+            }
         }
 
         /// <summary>
@@ -133,6 +137,7 @@ namespace DPTerminal
 
             StorageFile storageFile = null;
             storageFile = await picker.PickSingleFileAsync();
+            if (storageFile == null) return null; // výběr souboru zrušen
             if (storageFile != null) bitmapImage = new Windows.UI.Xaml.Media.Imaging.BitmapImage(new Uri(storageFile.Path));
 
             Windows.Storage.Streams.IRandomAccessStream stream = await storageFile.OpenAsync(Windows.Storage.FileAccessMode.Read);
@@ -227,7 +232,7 @@ namespace DPTerminal
 
         private void SetUpClockAndDate()
         {
-            ThreadPoolTimer clockTimer = ThreadPoolTimer.CreatePeriodicTimer(new TimerElapsedHandler(_clockTimer_Tick), TimeSpan.FromMilliseconds(1000));
+            clockTimer = ThreadPoolTimer.CreatePeriodicTimer(new TimerElapsedHandler(_clockTimer_Tick), TimeSpan.FromMilliseconds(1000));
         }
 
         private Terminal InitFirstTimeTerminal()
@@ -388,9 +393,9 @@ namespace DPTerminal
 
                 employee.SmartCardAdminKey = secretKey.ToArray();
                 employee.SmartCardId = Guid.NewGuid(); //only for first-time setup
-                employee.UpdateAdminKeyAndGuid();
 
                 await challenge.ProvisionAsync(secretKey, true, employee.SmartCardId);
+                employee.UpdateAdminKeyAndGuid(); // až když karta klíč a id přijala
             }
         }
 
@@ -505,6 +510,21 @@ namespace DPTerminal
             Initialization();
         }
 
+        /// <summary>
+        /// Stops the clock and the card events that Initialization set up, so that a page that is
+        /// left neither ticks nor logs anyone in; the next visit sets them up again.
+        /// </summary>
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            clockTimer?.Cancel();
+            if (SCReader != null)
+            {
+                SCReader.CardAdded -= Reader_CardAddedAsync;
+                SCReader.CardRemoved -= SCReader_CardRemoved;
+            }
+            base.OnNavigatedFrom(e);
+        }
+
         private void DebugButtonFingerprint_Click(object sender, RoutedEventArgs e)
         {
             DebugFingerprintAsync();
@@ -518,6 +538,7 @@ namespace DPTerminal
             Afis = new SourceAFIS.Simple.AfisEngine();
 
             byte[] newemp = await DebugReadFingerprintAsync();
+            if (newemp == null) return;
 
             SourceAFIS.Simple.Person probe = new SourceAFIS.Simple.Person();
             SourceAFIS.Simple.Fingerprint findfinger = new SourceAFIS.Simple.Fingerprint();
