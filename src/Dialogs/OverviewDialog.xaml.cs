@@ -1,4 +1,5 @@
 using DPTerminal.AttendanceSystemBase;
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Windows.UI.Popups;
@@ -29,8 +30,8 @@ namespace DPTerminal.Dialogs
             InitializeComponent();
             this.IdZaměstnance = IdZaměstnance;
             this.Title = "Přehled docházky";
-            // The load is started without awaiting it, so the constructor returns before data is
-            // set.
+            // With no await inside, this runs synchronously, filling data before the constructor
+            // returns; a failed load shows its error in the title.
             _ = LoadAndDisplayData();
         }
 
@@ -38,7 +39,14 @@ namespace DPTerminal.Dialogs
         {
 
             // IdZaměstnance is 0 when the caller passed no id.
-            data = Attendance.GetAttendancesForEmployee(IdZaměstnance);
+            try
+            {
+                data = Attendance.GetAttendancesForEmployee(IdZaměstnance);
+            }
+            catch (Exception ex)
+            {
+                this.Title = "Docházku se nepodařilo načíst: " + ex.Message;
+            }
 
         }
 

@@ -1,4 +1,5 @@
 using DPTerminal.AttendanceSystemBase;
+using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Threading.Tasks;
@@ -25,7 +26,7 @@ namespace DPTerminal.Dialogs
             this.IdZaměstnance = IdZaměstnance;
 
             // With no await inside, this runs synchronously, filling data before the constructor
-            // returns.
+            // returns; a failed load shows its error in the title.
             LoadAndDisplayData();
         }
 
@@ -33,7 +34,14 @@ namespace DPTerminal.Dialogs
         {
             // Set before the dialog loads, so the one-time x:Bind on ItemsSource picks it up;
             // reassigning later would not refresh the list.
-            data = Attendance.GetAbsencesForEmployee(IdZaměstnance);
+            try
+            {
+                data = Attendance.GetAbsencesForEmployee(IdZaměstnance);
+            }
+            catch (Exception ex)
+            {
+                this.Title = "Nepřítomnost se nepodařilo načíst: " + ex.Message;
+            }
         }
 
         private void ContentDialog_PrimaryButtonClick(ContentDialog sender, ContentDialogButtonClickEventArgs args)
