@@ -23,7 +23,7 @@ namespace DPTerminal
     /// </summary>
     public partial class App : Application
     {
-        public static MainPage HPmainPage { get; private set; }
+        public static MainPage MainPage { get; private set; }
 
 
         /// <summary>
@@ -43,20 +43,20 @@ namespace DPTerminal
         /// <param name="e">Podrobnosti o žádosti o spuštění a procesu.</param>
         protected override void OnLaunched(LaunchActivatedEventArgs e)
         {
-            Frame TMProotFrame = Window.Current.Content as Frame;
+            Frame rootFrame = Window.Current.Content as Frame;
 
             // Neopakovat inicializaci aplikace, pokud už okno obsahuje rámec
-            if (TMProotFrame == null)
+            if (rootFrame == null)
             {
                 // Vytvoření rámce, který bude fungovat jako kontext navigace
-                TMProotFrame = new Frame();
+                rootFrame = new Frame();
 
                 // Subscribed before the frame goes into the window, so a failure on the very first
                 // navigation to LoginPage already reaches OnNavigationFailed.
-                TMProotFrame.NavigationFailed += OnNavigationFailed;
+                rootFrame.NavigationFailed += OnNavigationFailed;
 
                 // Umístění rámce do aktuálního okna
-                Window.Current.Content = TMProotFrame;
+                Window.Current.Content = rootFrame;
             }
 
             // On prelaunch the system starts the app in the background, so no page is shown and
@@ -65,11 +65,11 @@ namespace DPTerminal
             {
                 // A frame that already shows a page keeps it on a repeated launch instead of
                 // navigating to LoginPage again.
-                if (TMProotFrame.Content == null)
+                if (rootFrame.Content == null)
                 {
                     // Pokud není zásobník navigace obnoven, přejděte na první stránku a
                     // nakonfigurujte ji tak, že předáte požadované informace do parametru
-                    TMProotFrame.Navigate(typeof(DPTerminal.LoginPage), e.Arguments);                  
+                    rootFrame.Navigate(typeof(DPTerminal.LoginPage), e.Arguments);                  
                 }
                 // Zajištění, že je aktuální okno aktivní
                 Window.Current.Activate();
