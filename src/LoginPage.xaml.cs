@@ -356,7 +356,7 @@ namespace DPTerminal
                     //verification per challenge-response
                     using (var challenge = await provisioning.GetChallengeContextAsync())
                     {
-                        IBuffer key = employee.SmartCardAdminKeyToByteArray();
+                        IBuffer key = employee.SmartCardAdminKeyToBuffer();
                         IBuffer response = ChallengeResponseAlgorithm.CalculateResponse(challenge.Challenge, key);
 
 

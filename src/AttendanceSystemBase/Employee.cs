@@ -274,10 +274,9 @@ namespace DPTerminal.AttendanceSystemBase
         /// Wraps the admin key as an IBuffer for Windows Runtime APIs; a null key makes AsBuffer
         /// throw.
         /// </summary>
-        internal Windows.Storage.Streams.IBuffer SmartCardAdminKeyToByteArray()
+        internal Windows.Storage.Streams.IBuffer SmartCardAdminKeyToBuffer()
         {
-            byte[] key = this.SmartCardAdminKey;
-            return key.AsBuffer();
+            return SmartCardAdminKey.AsBuffer();
         }
     }
 }
