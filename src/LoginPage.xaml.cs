@@ -135,8 +135,7 @@ namespace DPTerminal
             picker.FileTypeFilter.Add(".jpeg");
             picker.FileTypeFilter.Add(".png");
 
-            StorageFile storageFile = null;
-            storageFile = await picker.PickSingleFileAsync();
+            StorageFile storageFile = await picker.PickSingleFileAsync();
             if (storageFile == null) return null; // výběr souboru zrušen
             if (storageFile != null) bitmapImage = new Windows.UI.Xaml.Media.Imaging.BitmapImage(new Uri(storageFile.Path));
 
@@ -224,8 +223,7 @@ namespace DPTerminal
             foreach (var deviceInfo in readers)
             {
                 var reader = await SmartCardReader.FromIdAsync(deviceInfo.Id);
-                List<SmartCard> tmpList = virtualCardList;
-                tmpList.AddRange(await reader.FindAllCardsAsync());
+                virtualCardList.AddRange(await reader.FindAllCardsAsync());
             }
             VirtualCardListView.ItemsSource = virtualCardList;
         }
@@ -302,8 +300,8 @@ namespace DPTerminal
         private async Task InitSmartCardReaderAsync()
         {
             string selector = SmartCardReader.GetDeviceSelector();
-            var f = await DeviceInformation.FindAllAsync(selector);
-            var firstReader = f.FirstOrDefault();
+            var readers = await DeviceInformation.FindAllAsync(selector);
+            var firstReader = readers.FirstOrDefault();
 
             try
             {
@@ -408,14 +406,13 @@ namespace DPTerminal
         {
             var provisioning = await Windows.Devices.SmartCards.SmartCardProvisioning.FromSmartCardAsync(insertedCard);
 
-            bool requestSuccess = await provisioning.RequestPinChangeAsync();
-            return requestSuccess;
+            return await provisioning.RequestPinChangeAsync();
         }
         private async static Task<bool> RequestPinReset(SmartCard insertedCard, IBuffer adminKey)
         {
             var provisioning = await Windows.Devices.SmartCards.SmartCardProvisioning.FromSmartCardAsync(insertedCard);
 
-            bool requestSuccess = await provisioning.RequestPinResetAsync((pinResetSender, request) =>
+            return await provisioning.RequestPinResetAsync((pinResetSender, request) =>
             {
                 var def = request.GetDeferral();
                 try
@@ -428,7 +425,6 @@ namespace DPTerminal
                     def.Complete();
                 }
             });
-            return requestSuccess;
         }  //NOT NEEDED currently yet
 
         private static class ChallengeResponseAlgorithm //Used in CardAdded event to determine if special key phrase is known by card
@@ -537,12 +533,12 @@ namespace DPTerminal
         {
             Afis = new SourceAFIS.Simple.AfisEngine();
 
-            byte[] newemp = await DebugReadFingerprintAsync();
-            if (newemp == null) return;
+            byte[] imageData = await DebugReadFingerprintAsync();
+            if (imageData == null) return;
 
             SourceAFIS.Simple.Person probe = new SourceAFIS.Simple.Person();
             SourceAFIS.Simple.Fingerprint findfinger = new SourceAFIS.Simple.Fingerprint();
-            findfinger.AsImageData = newemp;
+            findfinger.AsImageData = imageData;
 
             probe.Fingerprints.Add(findfinger);
 
