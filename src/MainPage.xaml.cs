@@ -109,7 +109,7 @@ namespace DPTerminal
             cmd.Parameters.Add("@param3", SqlDbType.Int, 50).Value = this.AttendanceTypeId;
             cmd.Parameters.Add("@param4", SqlDbType.Int, 50).Value = this.TerminalId;
             cmd.CommandType = CommandType.Text;
-            int rowsAffected = cmd.ExecuteNonQuery();
+            cmd.ExecuteNonQuery();
             connection.Close();
             this.ActiveAttendance = DPTerminal.AttendanceSystemBase.Attendance.GetAttendancesForEmployee(EmployeeId)[0];
             // After an arrival the state moves straight to BREAK_DEPARTURE, which enables break
@@ -130,7 +130,7 @@ namespace DPTerminal
             // catch discards that.
             try
             {
-                ContentDialogResult result = await messageDialog.ShowAsync();
+                await messageDialog.ShowAsync();
             }
             catch (Exception) { }
 
@@ -283,7 +283,6 @@ namespace DPTerminal
                 {
                     SqlConnection connection;
                     SqlCommand cmd;
-                    int rowsAffected;
 
                     // Start and end are cut to midnight so an absence covers whole days, for
                     // example 3. 5. 14:35 becomes 3. 5. 00:00.
@@ -312,7 +311,7 @@ namespace DPTerminal
                     cmd.Parameters.Add("@param5", SqlDbType.Int, 50).Value = newAttendanceAbsence.AttendanceType.AttendanceTypeId;
                     cmd.Parameters.Add("@param6", SqlDbType.Int, 50).Value = newAttendanceAbsence.Terminal.TerminalId;
                     cmd.CommandType = CommandType.Text;
-                    rowsAffected = cmd.ExecuteNonQuery();
+                    cmd.ExecuteNonQuery();
                     connection.Close();
                 }
             }

@@ -126,7 +126,7 @@ namespace DPTerminal.AttendanceSystemBase {
                 cmd.Parameters.Add("@param1", SqlDbType.DateTime).Value = AttendanceEnd;
                 cmd.Parameters.Add("@param2", SqlDbType.Int).Value = AttendanceId;
                 conn.Open();
-                int result = cmd.ExecuteNonQuery();
+                cmd.ExecuteNonQuery();
                 conn.Close();
             }
         }

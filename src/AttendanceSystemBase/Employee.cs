@@ -130,7 +130,7 @@ namespace DPTerminal.AttendanceSystemBase
                 cmd.Parameters.Add("@param2", SqlDbType.Int).Value = EmployeeId;
                 conn.Open();
                 // An EmployeeId with no matching row updates nothing and raises no error.
-                int result = cmd.ExecuteNonQuery();
+                cmd.ExecuteNonQuery();
                 conn.Close();
             }
         }
@@ -265,7 +265,7 @@ namespace DPTerminal.AttendanceSystemBase
                 cmd.Parameters.Add("@param2", SqlDbType.UniqueIdentifier).Value = SmartCardId;
                 cmd.Parameters.Add("@param3", SqlDbType.Int).Value = EmployeeId;
                 conn.Open();
-                int result = cmd.ExecuteNonQuery();
+                cmd.ExecuteNonQuery();
                 conn.Close();
             }
         }

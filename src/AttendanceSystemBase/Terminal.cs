@@ -139,7 +139,7 @@ namespace DPTerminal.AttendanceSystemBase {
                 cmd.Parameters.Add("@param4", SqlDbType.Int).Value = 1;
                 cmd.CommandType = CommandType.Text;
                 
-                int result = cmd.ExecuteNonQuery();
+                cmd.ExecuteNonQuery();
                 conn.Close();
             }
         }
@@ -198,7 +198,7 @@ namespace DPTerminal.AttendanceSystemBase {
                 cmd.Parameters.Add("@param3", SqlDbType.Int).Value = (int)Mode;
                 cmd.CommandType = CommandType.Text;
                 
-                int result = cmd.ExecuteNonQuery();
+                cmd.ExecuteNonQuery();
                 conn.Close();
             }
         }
