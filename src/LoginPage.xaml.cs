@@ -294,7 +294,7 @@ namespace DPTerminal
             pinPolicy.MinLength = 4;
 
             IBuffer buffer = CryptographicBuffer.GenerateRandom(24);
-            var connector = await Windows.Devices.SmartCards.SmartCardProvisioning.RequestVirtualSmartCardCreationAsync("VirtualniKarta2", buffer, pinPolicy);
+            await Windows.Devices.SmartCards.SmartCardProvisioning.RequestVirtualSmartCardCreationAsync("VirtualniKarta2", buffer, pinPolicy);
         }
 
         private async Task InitSmartCardReaderAsync()

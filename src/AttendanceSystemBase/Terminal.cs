@@ -136,7 +136,7 @@ namespace DPTerminal.AttendanceSystemBase {
                 cmd.Parameters.Add("@param1", SqlDbType.NVarChar, 15).Value = IpAddress;
                 cmd.Parameters.Add("@param2", SqlDbType.Date, 60).Value = DateTime.Now.Date;
                 cmd.Parameters.Add("@param3", SqlDbType.NVarChar, 1000).Value = "Vytvořeno automaticky dne " + DateTime.Now.ToShortDateString() + " v " + DateTime.Now.ToShortTimeString();
-                cmd.Parameters.Add("@param4", SqlDbType.Int).Value = 1;
+                cmd.Parameters.Add("@param4", SqlDbType.Int).Value = (int)TerminalMode.SmartCard;
                 cmd.CommandType = CommandType.Text;
                 
                 cmd.ExecuteNonQuery();
